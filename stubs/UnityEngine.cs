@@ -317,8 +317,6 @@ namespace UnityEngine {
 		public void SetFloat(string name, float value) { properties[name] = value; }
 		public Texture GetTexture(string name) { return (Texture)Get(name); }
 		public Vector2 GetTextureOffset(string name) { return (Vector2)Get(name + " offset"); }
-		public Vector2 GetTextureScale(string name) { return (Vector2)Get(name + " scale"); }
-		public float GetFloat(string name) { return (float)Get(name); }
 		object Get(string key) { return properties.GetValueOrDefault(key); }
 	}
 
