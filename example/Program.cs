@@ -96,7 +96,7 @@ public class Example {
 		Example scene = BuildScene(args.Contains("--3d"), stacks.ToArray());
 		AudioSource birds = scene.Birds.GetComponent<AudioSource>(), player = scene.Player.GetComponent<AudioSource>();
 		string[] names = stacks.Select(s => s.ItemId + "x" + s.Amount).ToArray();
-		float[] heights = stacks.Select(s => 2f).ToArray();
+		float[] heights = scene.Drops.Select(d => d.transform.position.y).ToArray();
 		bool[] landed = new bool[stacks.Count], gone = new bool[stacks.Count];
 		int[] amounts = stacks.Select(s => s.Amount).ToArray();
 		int heard = 0;
