@@ -99,7 +99,6 @@ public class Example {
 		float[] heights = scene.Drops.Select(d => d.transform.position.y).ToArray();
 		bool[] landed = new bool[stacks.Count], gone = new bool[stacks.Count];
 		int[] amounts = stacks.Select(s => s.Amount).ToArray();
-		int heard = 0;
 		float lockedTime = 0;
 
 		SetCursor.Locked();
@@ -116,8 +115,7 @@ public class Example {
 			if (locked) lockedTime += 0.1f;
 			foreach (AudioClip clip in birds.played) Console.WriteLine($"{t,6:0.0} s: birds: {clip.name}");
 			birds.played.Clear();
-			if (player.played.Count > 0 && heard == 0) Console.WriteLine($"{t,6:0.0} s: pick-up sound: {player.played[0].name}");
-			heard = player.played.Count;
+			foreach (AudioClip clip in player.played) Console.WriteLine($"{t,6:0.0} s: pick-up sound: {clip.name}");
 			player.played.Clear();
 			for (int i = 0; i < stacks.Count; i++) {
 				DroppedItem drop = scene.Drops[i];

@@ -31,6 +31,7 @@ public class DisplayItem : MonoBehaviour {
 			// Only the first child is removed, which relies on this object holding at most the one
 			// hand item.
 			if (this.transform.childCount > 0) {
+				Destroy (this.transform.GetChild (0).GetComponent<MeshRenderer> ().material);
 				Destroy (this.transform.GetChild (0).gameObject);
 			}
 			olditemid = itemid;
@@ -66,10 +67,12 @@ public class DisplayItem : MonoBehaviour {
 				itemid -= 256;
 				if (PlayerIO.currentPlayerIO.Show3DItem) {
 					
+					Destroy (meshrender.material);
 					meshrender.material =new Material ( Shader.Find ("Standard"));
 					obj.transform.localScale = new Vector3 (0.005f, 0.005f, 0.005f);
 					meshRenderer=obj.GetComponent<MeshRenderer> ();
 					meshFilter=obj.GetComponent<MeshFilter> ();
+					Destroy (TextureToShow);
 					TextureToShow = new Texture2D (ItemResolution, ItemResolution);
 					// Atlas cell from a 1-based id in a 16x16 grid: id 18 gives row 1, column 1,
 					// so xx = 0.0625 and yy = 1 - 0.0625*2 = 0.875, measured from the top.
@@ -123,6 +126,7 @@ public class DisplayItem : MonoBehaviour {
 			obj.gameObject.layer = 10;//Hand
 		} else {
 			if (this.transform.childCount > 0) {
+				Destroy (this.transform.GetChild (0).GetComponent<MeshRenderer> ().material);
 				Destroy (this.transform.GetChild (0).gameObject);
 			}
 			olditemid = itemid;
@@ -154,6 +158,7 @@ public class DisplayItem : MonoBehaviour {
 	/// a neighbour is transparent or off the texture, plus a front and back face.
 	/// </summary>
 	public virtual IEnumerator CreateVisualMesh(int itemid){
+		Destroy (visualMesh);
 		visualMesh = new Mesh();
 		// List of vertex locations, uv coordinates, and triangles
 		List<Vector3> verts = new List<Vector3>();

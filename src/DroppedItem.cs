@@ -158,7 +158,6 @@ public class DroppedItem : MonoBehaviour {
 			// straight back.
 			if (isLaying >= 2 && Vector3.Distance (this.transform.position, Player.transform.position) <= 1.5f) {
 				int BackSpace = 0;
-				PlayerIO.currentPlayerIO.GetComponent<AudioSource>().PlayOneShot(PlayerIO.currentPlayerIO.GameSounds[1].File);
 				// Adds one unit at a time so a full inventory takes part of the stack and the rest
 				// stays on the ground.
 				for (int i = 0; i < ItemInfo.Amount; i++) {
@@ -166,6 +165,9 @@ public class DroppedItem : MonoBehaviour {
 						BackSpace++;
 					}
 				}
+				// The sound plays only when something goes into the inventory.
+				if (BackSpace > 0)
+					PlayerIO.currentPlayerIO.GetComponent<AudioSource>().PlayOneShot(PlayerIO.currentPlayerIO.GameSounds[1].File);
 				if (BackSpace == ItemInfo.Amount) {
 					Destroy (this.gameObject);
 				} else {

@@ -141,7 +141,7 @@ public class JobTests {
 	}
 
 	[Fact]
-	public void Drop_RestStaysWhenTheInventoryFills() {
+	public void Drop_RestStaysWhenTheInventoryFills_WithOnePickUpSound() {
 		Example scene = Scene(false, Stack(3, 5));
 		for (int i = 0; i < 8; i++) scene.Player.Inventory[i] = Stack(9, 64);
 		scene.Player.Inventory[8] = Stack(3, 62);
@@ -149,6 +149,9 @@ public class JobTests {
 		Assert.Equal(64, scene.Player.Inventory[8].Amount);
 		Assert.Equal(3, scene.Drops[0].ItemInfo.Amount);
 		Assert.False(scene.Drops[0] == null);
+		// Nothing more fits, so the pick-up sound is not played again.
+		Run(1);
+		Assert.Single(Heard(scene.Player));
 	}
 
 	[Fact]
