@@ -76,9 +76,9 @@ public class DisplayItem : MonoBehaviour {
 					TextureToShow = new Texture2D (ItemResolution, ItemResolution);
 					// Atlas cell from a 1-based id in a 16x16 grid: id 18 gives row 1, column 1,
 					// so xx = 0.0625 and yy = 1 - 0.0625*2 = 0.875, measured from the top.
-					float bar = RoundFloatDown (itemid / 16f);
-					float foo = itemid - bar * 16 - 1;
-					float xx = Mathf.Abs (0.0625f * foo);
+					float row = RoundFloatDown (itemid / 16f);
+					float column = itemid - row * 16 - 1;
+					float xx = Mathf.Abs (0.0625f * column);
 					float yy = Mathf.Abs (1 - 0.0625f * (RoundFloatDown (((itemid) / 16f)) + 1));
 					// SetPixels copies the whole tile on each pass, so the loops give the same
 					// result as one call.
@@ -105,9 +105,9 @@ public class DisplayItem : MonoBehaviour {
 					// Near-zero X scale flattens the cube to a card, and the cutout threshold
 					// hides the icon's transparent pixels.
 					obj.transform.localScale = new Vector3 (0.000001f, 0.2f, 0.2f);
-					float bar =RoundFloatDown (itemid / 16f);
-					float foo = itemid - bar * 16 - 1;
-					float xx = Mathf.Abs (0.0625f * foo);
+					float row =RoundFloatDown (itemid / 16f);
+					float column = itemid - row * 16 - 1;
+					float xx = Mathf.Abs (0.0625f * column);
 					meshrender.material.SetFloat ("_Cutoff", alphaCutoff);
 					float yy = Mathf.Abs (1 - 0.0625f * (RoundFloatDown (((itemid) / 16f)) + 1)) ;
 					meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (xx, yy));
@@ -116,9 +116,9 @@ public class DisplayItem : MonoBehaviour {
 				obj.transform.localEulerAngles = new Vector3 (0, 0, 0);
 				meshrender.material.SetTexture ("_MainTex", BlockGrid);
 				obj.transform.localScale = new Vector3 (0.1f, 0.1f, 0.1f);
-				float bar = RoundFloatDown (itemid / 16f);
-				float foo = itemid - bar * 16 - 1;
-				float xx = Mathf.Abs (0.0625f * foo);
+				float row = RoundFloatDown (itemid / 16f);
+				float column = itemid - row * 16 - 1;
+				float xx = Mathf.Abs (0.0625f * column);
 				float yy = Mathf.Abs (1 - 0.0625f * (RoundFloatDown (((itemid) / 16f)) + 1));
 				meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (xx, yy));
 			}

@@ -61,9 +61,9 @@ public class DroppedItem : MonoBehaviour {
 				TextureToShow = new Texture2D(ItemResolution, ItemResolution);
 
 
-				float bar = DisplayItem.RoundFloatDown (itemid / 16f);
-				float foo = itemid - bar * 16 - 1;
-				float xx = Mathf.Abs (0.0625f * foo);
+				float row = DisplayItem.RoundFloatDown (itemid / 16f);
+				float column = itemid - row * 16 - 1;
+				float xx = Mathf.Abs (0.0625f * column);
 				float yy = Mathf.Abs (1 - 0.0625f * (DisplayItem.RoundFloatDown (((itemid) / 16f)) + 1));
 				for (int x = 0; x < TextureToShow.width; x++) {
 					for (int y = 0; y < TextureToShow.height; y++) {
@@ -79,9 +79,9 @@ public class DroppedItem : MonoBehaviour {
 				if (IsAlreadyGenerated == false) {
 						IsAlreadyGenerated = true;
 						 TextureToShow = new Texture2D(ItemResolution, ItemResolution);
-							bar = DisplayItem.RoundFloatDown (itemid / 16f);
-							foo = itemid - bar * 16 - 1;
-							xx = Mathf.Abs (0.0625f * foo);
+							row = DisplayItem.RoundFloatDown (itemid / 16f);
+							column = itemid - row * 16 - 1;
+							xx = Mathf.Abs (0.0625f * column);
 							yy = Mathf.Abs (1 - 0.0625f * (DisplayItem.RoundFloatDown (((itemid) / 16f)) + 1));
 						for (int x = 0; x < TextureToShow.width; x++) {
 								for (int y = 0; y < TextureToShow.height; y++) {
@@ -102,9 +102,9 @@ public class DroppedItem : MonoBehaviour {
 				
 				this.transform.localScale = new Vector3 (0.3f, 0.3f, 0.0001f);
 				meshrender.material.SetTexture ("_MainTex", ItemGrid);
-				float bar = DisplayItem.RoundFloatDown (itemid / 16f);
-				float foo = itemid - bar * 16 - 1;
-				float xx = Mathf.Abs (0.0625f * foo);
+				float row = DisplayItem.RoundFloatDown (itemid / 16f);
+				float column = itemid - row * 16 - 1;
+				float xx = Mathf.Abs (0.0625f * column);
 				float yy = Mathf.Abs (1 - 0.0625f * (DisplayItem.RoundFloatDown (((itemid) / 16f)) + 1));
 				meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (xx, yy));
 			}
@@ -114,9 +114,9 @@ public class DroppedItem : MonoBehaviour {
 			meshrender.material.SetTexture ("_MainTex", BlockGrid);
 			// The small offset puts ids that are exact multiples of 16 in the row before, e.g. id
 			// 16 gives row 0 instead of 1.
-			float bar = DisplayItem.RoundFloatDown (itemid / 16f-0.01f);
-			float foo = itemid - bar * 16 - 1;
-			float xx = Mathf.Abs (0.0625f * foo);
+			float row = DisplayItem.RoundFloatDown (itemid / 16f-0.01f);
+			float column = itemid - row * 16 - 1;
+			float xx = Mathf.Abs (0.0625f * column);
 			float yy = Mathf.Abs (1 - 0.0625f * (DisplayItem.RoundFloatDown (((itemid) / 16f)) + 1));
 			meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (xx, yy));
 			if (SpecialBlocks.IsSpecialBlock (itemid)) {

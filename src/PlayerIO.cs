@@ -48,9 +48,9 @@ public class PlayerIO : MonoBehaviour {
 	/// The atlas offset of a 1-based id in the 16x16 grid, as DisplayItem works it out.
 	/// </summary>
 	public Vector2 GetTexturePosByItemID(int itemid){
-		float bar = DisplayItem.RoundFloatDown (itemid / 16f);
-		float foo = itemid - bar * 16 - 1;
-		float xx = Mathf.Abs (0.0625f * foo);
+		float row = DisplayItem.RoundFloatDown (itemid / 16f);
+		float column = itemid - row * 16 - 1;
+		float xx = Mathf.Abs (0.0625f * column);
 		float yy = Mathf.Abs (1 - 0.0625f * (DisplayItem.RoundFloatDown (((itemid) / 16f)) + 1));
 		return new Vector2 (xx, yy);
 	}
