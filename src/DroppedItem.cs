@@ -15,7 +15,7 @@ public class DroppedItem : MonoBehaviour {
 	private Vector3 spawnpoint;
 
 	public static GameObject Player;
-	private float isLaying;
+	private float timeLaying;
 
 	private bool IsAlreadyGenerated;
 
@@ -156,33 +156,33 @@ public class DroppedItem : MonoBehaviour {
 			}
 			// Pickup waits two seconds after spawning so a freshly dropped item is not taken
 			// straight back.
-			if (isLaying >= 2 && Vector3.Distance (this.transform.position, Player.transform.position) <= 1.5f) {
-				int BackSpace = 0;
+			if (timeLaying >= 2 && Vector3.Distance (this.transform.position, Player.transform.position) <= 1.5f) {
+				int added = 0;
 				// Adds one unit at a time so a full inventory takes part of the stack and the rest
 				// stays on the ground.
 				for (int i = 0; i < ItemInfo.Amount; i++) {
 					if (	PlayerIO.currentPlayerIO.AddItemToInventory (ItemInfo.ItemId, 1)) {
-						BackSpace++;
+						added++;
 					}
 				}
 				// The sound plays only when something goes into the inventory.
-				if (BackSpace > 0)
+				if (added > 0)
 					PlayerIO.currentPlayerIO.GetComponent<AudioSource>().PlayOneShot(PlayerIO.currentPlayerIO.GameSounds[1].File);
-				if (BackSpace == ItemInfo.Amount) {
+				if (added == ItemInfo.Amount) {
 					Destroy (this.gameObject);
 				} else {
-					ItemInfo.Amount -= BackSpace;
+					ItemInfo.Amount -= added;
 				}
 			}
 			// 600 seconds of unpaused time before the drop expires.
-			if (isLaying >= 60f*10f) {
+			if (timeLaying >= 60f*10f) {
 				Destroy (this.gameObject);
 			}
 			// Falling below y = 0 puts the item back just above where it spawned.
 			if (this.transform.position.y < 0) {
 				this.transform.position = spawnpoint + new Vector3 (0, 0.1f, 0);
 			}
-			isLaying += Time.deltaTime;
+			timeLaying += Time.deltaTime;
 		}
 	}
 
