@@ -91,7 +91,7 @@ public class DisplayItem : MonoBehaviour {
 						}
 					}
 
-					meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid).x, PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid).y));
+					meshrender.material.SetTextureOffset ("_MainTex", PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid));
 					meshrender.material.SetTextureScale ("_MainTex", new Vector2 (0.0625f, 0.0625f));
 					meshrender.material.SetFloat ("_Cutoff", 0f);
 					meshrender.material.SetTexture ("_MainTex", ItemGrid);
@@ -233,10 +233,10 @@ public class DisplayItem : MonoBehaviour {
 		// count.
 		int index = verts.Count;
 
-		Vector2 uvCorner = new Vector2((float)1 / (float)TextureToShow.width, (float)1 / (float)TextureToShow.height);
+		Vector2 uvCorner = new Vector2(1f / TextureToShow.width, 1f / TextureToShow.height);
 		// Each UV sits at the pixel centre with a tiny spread, so the whole face samples a single
 		// texel colour.
-		Vector2 uvPos    = new Vector2(uvCorner.x * (float)x+uvCorner.x/2, uvCorner.y * (float)y+uvCorner.y/2);
+		Vector2 uvPos    = new Vector2(uvCorner.x * x+uvCorner.x/2, uvCorner.y * y+uvCorner.y/2);
 		Vector2 uvOffset = new Vector2(0.00001f, 0.00001f);
 
 		verts.Add(corner);

@@ -89,7 +89,7 @@ public class DroppedItem : MonoBehaviour {
 								}
 							}
 
-							meshrender.material.SetTextureOffset ("_MainTex", new Vector2 (PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid).x, PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid).y));
+							meshrender.material.SetTextureOffset ("_MainTex", PlayerIO.currentPlayerIO.GetTexturePosByItemID (itemid));
 							meshrender.material.SetTextureScale ("_MainTex", new Vector2 (0.0625f, 0.0625f));
 							meshrender.material.SetFloat ("_Cutoff", 0);
 							meshrender.material.SetTexture ("_MainTex", ItemGrid);
@@ -255,9 +255,9 @@ public class DroppedItem : MonoBehaviour {
 	{
 		int index = verts.Count;
 
-		Vector2 uvCorner = new Vector2((float)1 / (float)TextureToShow.width, (float)1 / (float)TextureToShow.height);
+		Vector2 uvCorner = new Vector2(1f / TextureToShow.width, 1f / TextureToShow.height);
 		// Unlike the hand version, UVs take the pixel's lower-left corner, not its centre.
-		Vector2 uvPos    = new Vector2(uvCorner.x * (float)x, uvCorner.y * (float)y);
+		Vector2 uvPos    = new Vector2(uvCorner.x * x, uvCorner.y * y);
 		Vector2 uvOffset = new Vector2(0.001f, 0.001f);
 
 		verts.Add(corner);
